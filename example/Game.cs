@@ -91,20 +91,20 @@ public class Game
     // Turns the head towards a point, or towards a named object.
     bool Look(string target)
     {
-        string[] xyz = target.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        float[] point = new float[3];
-        if (xyz.Length == 3 && Array.TrueForAll(xyz, s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+        string[] words = target.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        float[] xyz = new float[3];
+        bool isPoint = words.Length == 3;
+        for (int i = 0; isPoint && i < 3; i++)
         {
-            point = Array.ConvertAll(xyz, s => float.Parse(s, CultureInfo.InvariantCulture));
-            gaze.transform.LookAt(new Vector3(point[0], point[1], point[2]));
-            return true;
+            isPoint = float.TryParse(words[i], NumberStyles.Float, CultureInfo.InvariantCulture, out xyz[i]);
         }
-        GameObject obj = GameObject.Find(target);
-        if (obj != null)
+        GameObject obj = isPoint ? null : GameObject.Find(target);
+        if (!isPoint && obj == null)
         {
-            gaze.transform.LookAt(obj.transform.position);
+            return false;
         }
-        return obj != null;
+        gaze.transform.LookAt(isPoint ? new Vector3(xyz[0], xyz[1], xyz[2]) : obj.transform.position);
+        return true;
     }
 
     static void Frames(int count)

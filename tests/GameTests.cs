@@ -48,6 +48,18 @@ public class GameTests
 
     string WalkTo(int node) => Do("look Node " + node, "tap") + WaitUntil(_ => !Player.Moving);
 
+    // Plays out the walk under way; how close it came to the node named.
+    float ClosestOnTheWayTo(string node)
+    {
+        float closest = float.MaxValue;
+        WaitUntil(_ =>
+        {
+            closest = Math.Min(closest, Vector3.Distance(Player.transform.position, At(node)));
+            return !Player.Moving;
+        });
+        return closest;
+    }
+
     static string Look(Vector3 point) => string.Format(CultureInfo.InvariantCulture, "look {0} {1} {2}", point.x, point.y, point.z);
 
     static Vector3 At(string name) => GameObject.Find(name).transform.position;
@@ -97,9 +109,7 @@ public class GameTests
         Assert.Contains("sound Footsteps on Stage", Do("tap"));
         Assert.True(Player.Moving);
         Assert.DoesNotContain("gaze on Waypoint", Do("look Node 2"));
-        Do("wait 1");
-        Assert.True(Player.transform.position.x > 0f && Player.transform.position.z < 0f);
-        WaitUntil(_ => !Player.Moving);
+        Assert.True(ClosestOnTheWayTo("Node 1") < 0.1f);
         Assert.Equal(At("Node 2"), Player.transform.position);
         Assert.Contains("gaze on Waypoint(Clone)", Do("look Node 0"));
     }
@@ -211,17 +221,11 @@ public class GameTests
     [Fact]
     public void WalkingTakesTheShorterWayBothWaysRoundAndAcrossTheWrap()
     {
-        Do("look Node 6", "tap", "wait 1");
-        Assert.True(Player.transform.position.x < 0f && Player.transform.position.z < 0f);
-        WaitUntil(_ => !Player.Moving);
+        Do("look Node 6", "tap");
+        Assert.True(ClosestOnTheWayTo("Node 7") < 0.1f);
+        Assert.Equal(At("Node 6"), Player.transform.position);
         Do("look Node 1", "tap");
-        float lowestZ = 0f;
-        WaitUntil(_ =>
-        {
-            lowestZ = Math.Min(lowestZ, Player.transform.position.z);
-            return !Player.Moving;
-        });
-        Assert.True(lowestZ < -2.9f);
+        Assert.True(ClosestOnTheWayTo("Node 0") < 0.1f);
         Assert.Equal(At("Node 1"), Player.transform.position);
     }
 

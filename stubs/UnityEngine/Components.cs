@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine, not the engine: navigation without a navmesh, an animator that
-// enters states and sends their events, and sound, particles and renderers that only say what they do.
+// enters states and sends their events, and sound and renderers that only say what they do.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -107,24 +107,19 @@ namespace UnityEngine
         public void Play() => Engine.Log("sound " + (clip is null ? "(none)" : clip.name) + " on " + Engine.Path(transform));
     }
 
+    // Nothing is drawn: particles and colours go nowhere.
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
+        public void Play() { }
 
-        public void Play() => isPlaying = true;
-
-        public void Stop() => isPlaying = false;
+        public void Stop() { }
     }
 
     public class Texture2D : Object { }
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colours = new Dictionary<string, Color>();
-
-        public void SetColor(string propertyName, Color value) => colours[propertyName] = value;
-
-        public Color GetColor(string propertyName) => colours.TryGetValue(propertyName, out Color value) ? value : default;
+        public void SetColor(string propertyName, Color value) { }
     }
 
     public class Renderer : Component

@@ -37,10 +37,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
         public Collider collider;
-
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -71,7 +68,7 @@ namespace UnityEngine
                 if (collider.enabled && enter >= 0f && enter <= exit && enter < nearest)
                 {
                     nearest = enter;
-                    hitInfo = new RaycastHit { point = origin + direction * enter, distance = enter * direction.magnitude, collider = collider };
+                    hitInfo = new RaycastHit { point = origin + direction * enter, collider = collider };
                 }
             }
             return hitInfo.collider != null;
@@ -87,7 +84,6 @@ namespace UnityEngine
 
         public float mass = 1f;
         public bool isKinematic;
-        public bool useGravity = true;
 
         Vector3 velocity;
         bool touching;
@@ -108,10 +104,7 @@ namespace UnityEngine
             {
                 return;
             }
-            if (useGravity)
-            {
-                velocity.y -= Gravity * dt;
-            }
+            velocity.y -= Gravity * dt;
             Vector3 next = transform.position + velocity * dt;
             bool ground = next.y <= 0f;
             if (ground)

@@ -37,9 +37,10 @@ namespace UnityEngine
                 return;
             }
             Vector3 way = destination - transform.position;
-            if (new Vector3(way.x, 0f, way.z).magnitude > 1e-3f)
+            Vector3 level = new Vector3(way.x, 0f, way.z);
+            if (level.magnitude > 1e-3f)
             {
-                transform.rotation = Quaternion.LookRotation(new Vector3(way.x, 0f, way.z));
+                transform.rotation = Quaternion.LookRotation(level);
             }
             velocity = way.normalized * speed;
             transform.position = Vector3.MoveTowards(transform.position, destination, speed * dt);

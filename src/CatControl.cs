@@ -162,8 +162,8 @@ public class CatControl : MonoBehaviour
         {
             UpdateCollider();
 
-            // Only an idle, non-busy cat reacts to the laser: within 1.95 units and with the spot
-            // below 0.25 in world height.
+            // Only an idle, non-busy cat reacts to the laser, and not in the 1.5 seconds after its
+            // last chase: within 1.95 units and with the spot below 0.25 in world height.
             float distToLaserSpot = Stage.GetDistanceToLaserSpot(transform.position);
 
             // InitiateActivity sets IsBusy, so this branch fires once rather than every frame.
@@ -171,7 +171,7 @@ public class CatControl : MonoBehaviour
             {
                 float laserSpotHeightDiff = Stage.LaserSpot.transform.position.y;
 
-                if (laserSpotHeightDiff < LaserPenMaxHeight)
+                if (laserSpotHeightDiff < LaserPenMaxHeight && CanInteractWithLaserPen)
                 {
                     InitiateActivity(ActionType.LASER_PEN);
                 }
@@ -567,9 +567,10 @@ public class CatControl : MonoBehaviour
         yield return new WaitForSeconds(randomTime);
 
         IdleAnimation = IdleAnimationType.NORMAL;
-        ScratchPost.CatFinishedActivity();
 
-        StartCoroutine(RoutineLeaveActivity());
+        // The post answers again only once the cat has given back its node.
+        yield return StartCoroutine(RoutineLeaveActivity());
+        ScratchPost.CatFinishedActivity();
     }
 
     #endregion

@@ -9,8 +9,7 @@ public class ScratchPost : InteractiveElement
     {
         base.RunTouchedAction();
 
-        CatsUsingElement = NumberOfCats;
-        Stage.SendCatsToScratchPost(NumberOfCats);
+        CatsUsingElement = Stage.SendCatsToScratchPost(NumberOfCats);
     }
 
 

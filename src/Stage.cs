@@ -235,7 +235,7 @@ public class Stage : MonoBehaviour {
 	public void SendCatsToFoodDish() {
 		List<CatControl> cats = GetListOfCats();
 
-		for (int i = 0; i < 2; i++) {
+		for (int i = 0; i < 2 && cats.Count > 0; i++) {
 			int rand = Random.Range(0, cats.Count);
 			CatControl cat = cats[rand];
 			cat.GoToFoodDish();
@@ -243,8 +243,9 @@ public class Stage : MonoBehaviour {
 		}
 	}
 
-	public void SendCatsToScratchPost(int numberOfCats) {
+	public int SendCatsToScratchPost(int numberOfCats) {
 		List<CatControl> cats = GetListOfCats();
+		numberOfCats = Mathf.Min(numberOfCats, cats.Count);
 
 		for (int i = 0; i < numberOfCats; i++) {
 			int rand = Random.Range(0, cats.Count);
@@ -252,10 +253,15 @@ public class Stage : MonoBehaviour {
 			cat.GoToScratchPost();
 			cats.Remove(cat);
 		}
+
+		return numberOfCats;
 	}
 
 	public void SendCatToBox() {
 		List<CatControl> cats = GetListOfCats();
+		if (cats.Count == 0) {
+			return;
+		}
 
 		int rand = Random.Range(0, cats.Count);
 		CatControl cat = cats[rand];

@@ -144,8 +144,32 @@ public class GameTests
         string output = WaitUntil(o => sent.Any(cat => o.Contains(cat.name + " enters Idle")));
         Assert.Single(sent, cat => !output.Contains(cat.name + " enters Idle"));
         Assert.DoesNotContain("sound Scratch", Do("look Scratch Post", "tap"));
-        WaitUntil(_ => sent.All(cat => !cat.IsBusy));
-        Assert.Contains("sound Scratch on Scratch Post", Do("look Scratch Post", "tap"));
+        // Tapped on every frame, it answers only once the last cat has given back its place.
+        for (int frame = 0; sent.Any(cat => cat.IsBusy); frame++)
+        {
+            Assert.True(frame < 1200, "the cats sent are not done");
+            Assert.DoesNotContain("sound Scratch", Do("tap"));
+        }
+        Assert.Contains("sound Scratch on Scratch Post", Do("wait 0.1", "tap"));
+    }
+
+    [Fact]
+    public void TheDishThePostAndTheBoxSendOnlyFreeCatsAndAnswerAgainWhenThoseAreDone()
+    {
+        Do("look Scratch Post", "tap");
+        CatControl free = Cats.Single(cat => !cat.IsBusy);
+        string output = Do("look Food Dish", "tap") + WalkTo(2) + Do("look Box", "tap");
+        output += WaitUntil(_ => !Child("Food Dish", "Food").activeSelf);
+        Assert.Equal(new[] { free }, Cats.Where(cat => output.Contains(cat.name + " enters Eat")));
+
+        WalkTo(0);
+        WaitUntil(_ => Cats.All(cat => !cat.IsBusy));
+        Do("wait 1.5", "look Food Dish", "tap");
+        free = Cats.Single(cat => !cat.IsBusy);
+        Do("look Scratch Post", "tap");
+        Assert.True(free.IsBusy);
+        WaitUntil(_ => !free.IsBusy);
+        Assert.Contains("sound Scratch on Scratch Post", Do("wait 0.1", "look Scratch Post", "tap"));
     }
 
     [Fact]

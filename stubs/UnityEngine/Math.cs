@@ -181,6 +181,8 @@ namespace UnityEngine
     {
         public const float Infinity = float.PositiveInfinity;
 
+        public static int Min(int a, int b) => a < b ? a : b;
+
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
         public static float MoveTowards(float current, float target, float maxDelta) =>

@@ -32,20 +32,20 @@ public class CatAnimation : MonoBehaviour
     {
         // Only picks a new idle when not already in one, so an idle clip plays on instead of
         // switching randomly each frame.
-        if (AnimState != "Idle 1" && AnimState != "Idle 2" &&
-            AnimState != "Idle 3")
+        if (AnimState != Constants.Animations.Idle_1 && AnimState != Constants.Animations.Idle_2 &&
+            AnimState != Constants.Animations.Idle_3)
         {
             int index = Random.Range(0, 3);
             switch (index)
             {
                 case 0:
-                    RunAnimation("Idle 1", 0.225f);
+                    RunAnimation(Constants.Animations.Idle_1, 0.225f);
                     break;
                 case 1:
-                    RunAnimation("Idle 2", 0.225f);
+                    RunAnimation(Constants.Animations.Idle_2, 0.225f);
                     break;
                 case 2:
-                    RunAnimation("Idle 3", 0.225f);
+                    RunAnimation(Constants.Animations.Idle_3, 0.225f);
                     break;
             }
         }

@@ -214,7 +214,7 @@ public class CatControl : MonoBehaviour
                 // while still running there the cat shows an ordinary idle.
                 if (distToFoodDish < 0.7f)
                 {
-                    Anim.RunAnimation("Eat", 0.3f);
+                    Anim.RunAnimation(Constants.Animations.Eat, 0.3f);
                     LookingAtTarget = true;
                     LookTarget = FoodDish.transform.position;
                 }
@@ -229,7 +229,7 @@ public class CatControl : MonoBehaviour
 
                 if (distToScatchPost < 0.7f)
                 {
-                    Anim.RunAnimation("Scratch Post", 0.1f);
+                    Anim.RunAnimation(Constants.Animations.ScratchPostStart, 0.1f);
                     LookingAtTarget = true;
                     LookTarget = ScratchPost.transform.position;
                 }
@@ -397,15 +397,15 @@ public class CatControl : MonoBehaviour
         {
             case CatMoveMode.WALK:
                 NavMeshAgent.speed = 0.75f;
-                MoveAnimStr = "Walk";
+                MoveAnimStr = Constants.Animations.Walk;
                 break;
             case CatMoveMode.TROT:
                 NavMeshAgent.speed = 1.4f;
-                MoveAnimStr = "Trot";
+                MoveAnimStr = Constants.Animations.Trot;
                 break;
             case CatMoveMode.RUN:
                 NavMeshAgent.speed = 2f;
-                MoveAnimStr = "Run";
+                MoveAnimStr = Constants.Animations.Run;
                 break;
         }
     }
@@ -630,7 +630,7 @@ public class CatControl : MonoBehaviour
                 if (isObjectInConeOfVision && punchCD == 0)
                 {
                     punchCD = 0.55f;
-                    string[] punchStr = { "Punch L", "Punch M", "Punch R" };
+                    string[] punchStr = { Constants.Animations.Punch_L, Constants.Animations.Punch_M, Constants.Animations.Punch_R };
                     int randomPunchSlot = Random.Range(0, punchStr.Length);
                     Anim.RunAnimation(punchStr[randomPunchSlot], 0.04f);
                     PerformingOddAnimation = true;
@@ -702,7 +702,7 @@ public class CatControl : MonoBehaviour
                 if (isObjectInConeOfVision && punchCD == 0)
                 {
                     punchCD = 0.55f;
-                    string[] punchStr = { "Punch L", "Punch M", "Punch R" };
+                    string[] punchStr = { Constants.Animations.Punch_L, Constants.Animations.Punch_M, Constants.Animations.Punch_R };
                     int randomPunchSlot = Random.Range(0, punchStr.Length);
                     Anim.RunAnimation(punchStr[randomPunchSlot], 0.04f);
                     PerformingOddAnimation = true;
@@ -856,7 +856,7 @@ public class CatControl : MonoBehaviour
 
         // The Jump clip fires AE_JumpStart, which starts the leap; the same clip is reused to jump
         // out.
-        Anim.RunAnimation("Jump", 0.05f);
+        Anim.RunAnimation(Constants.Animations.Jump, 0.05f);
     }
 
 
@@ -906,7 +906,7 @@ public class CatControl : MonoBehaviour
     IEnumerator RoutineSitInBox()
     {
         float counter = 0f;
-        Anim.RunAnimation("Sit Down", 0.05f);
+        Anim.RunAnimation(Constants.Animations.SitDown, 0.05f);
         CatSounds.PlayMeowSound();
 
         float counterLimit = Random.Range(5f, 7f);
@@ -926,7 +926,7 @@ public class CatControl : MonoBehaviour
         LookTarget = Box.JumpFromNode.transform.position;
         // Cleared before Jump so the next AE_JumpStart leaps out instead of in.
         JumpingIn = false;
-        Anim.RunAnimation("Jump", 0.05f);
+        Anim.RunAnimation(Constants.Animations.Jump, 0.05f);
     }
 
     IEnumerator RoutineJumpOutFinishDelay()
@@ -994,7 +994,7 @@ public class CatControl : MonoBehaviour
     IEnumerator RoutineScare(Vector3 scareCentre)
     {
         PerformingOddAnimation = true;
-        Anim.RunAnimation("Jump", 0.05f);
+        Anim.RunAnimation(Constants.Animations.Jump, 0.05f);
 
         yield return new WaitForSeconds(0.75f);
 

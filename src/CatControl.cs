@@ -95,12 +95,12 @@ public class CatControl : MonoBehaviour
         Box = GameObject.Find("Box").GetComponent<Box>();
 
         // Sound object is parented at the cat's origin so its AudioSource plays from the cat.
-        GameObject catSoundsGO = GameObjectFactory.CreateObject(PathFinder.ForCatPrefab("Cat Sounds"), null);
+        GameObject catSoundsGO = GameObjectFactory.CreateObject(PathFinder.ForCatPrefab(Constants.Prefabs.Cats.CatSounds), null);
         catSoundsGO.transform.SetParent(transform);
         catSoundsGO.transform.localPosition = Vector3.zero;
         CatSounds = catSoundsGO.GetComponent<CatSounds>();
 
-        GameObject catCollider = GameObjectFactory.CreateObject(PathFinder.ForCatPrefab("Cat Interact Collider"), null);
+        GameObject catCollider = GameObjectFactory.CreateObject(PathFinder.ForCatPrefab(Constants.Prefabs.Cats.CatInteractCollider), null);
         catCollider.transform.SetParent(transform);
         catCollider.transform.localPosition = Vector3.zero;
         catCollider.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -977,7 +977,7 @@ public class CatControl : MonoBehaviour
             LookingAtTarget = true;
 
             GameObject exclamtationFX = 
-                GameObjectFactory.CreateObject(PathFinder.ForParticlePrefab("Scared FX"), null);
+                GameObjectFactory.CreateObject(PathFinder.ForParticlePrefab(Constants.Prefabs.Particles.ScaredFX), null);
             
             exclamtationFX.transform.SetParent(transform);
             exclamtationFX.transform.localScale = new Vector3(1f, 1f, 1f);

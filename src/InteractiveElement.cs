@@ -32,8 +32,8 @@ public class InteractiveElement : MonoBehaviour
         Stage = GameObject.FindWithTag("GameController").GetComponent<Stage>();
 
         // Loads the highlight prefab asset; it is instantiated below.
-        HighlightObj = GameObjectFactory.GetObject(PathFinder.ForEffectPrefab("Object Highlight"));
-        GameObject fxObj = GameObjectFactory.CreateObject(PathFinder.ForParticlePrefab("Interact FX"));
+        HighlightObj = GameObjectFactory.GetObject(PathFinder.ForEffectPrefab(Constants.Prefabs.Effects.ObjectHighlight));
+        GameObject fxObj = GameObjectFactory.CreateObject(PathFinder.ForParticlePrefab(Constants.Prefabs.Particles.InteractFX));
 
         InteractFX = fxObj.GetComponent<ParticleSystem>();
         InteractFX.transform.position = transform.position;

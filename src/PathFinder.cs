@@ -13,25 +13,21 @@ public class PathFinder
     /// </summary>
     public static string ForParticlePrefab(string thePath)
 	{
-		string newPath = "Prefabs/Particles";
-		return Combine(newPath, thePath);
+		return Combine(Constants.Folders.Particles, thePath);
 	}
 
 	public static string ForEffectPrefab(string thePath)
 	{
-		string newPath = "Prefabs/Effects";
-		return Combine(newPath, thePath);
+		return Combine(Constants.Folders.Effects, thePath);
 	}
 
 	public static string ForCatPrefab(string thePath)
 	{
-		string newPath = "Prefabs/Cats";
-		return Combine(newPath, thePath);
+		return Combine(Constants.Folders.Cats, thePath);
 	}
 
     public static string ForObjectPrefab(string thePath)
 	{
-        string newPath = "Prefabs/Objects";
-        return Combine(newPath, thePath);
+        return Combine(Constants.Folders.Objects, thePath);
     }
 }

@@ -83,7 +83,7 @@ public class Stage : MonoBehaviour {
 			FreeScratchPostNodes.Add(n);
 		}
 
-		PuffOfSmokeObj = GameObjectFactory.GetObject(PathFinder.ForParticlePrefab("Puff Of Smoke"));
+		PuffOfSmokeObj = GameObjectFactory.GetObject(PathFinder.ForParticlePrefab(Constants.Prefabs.Particles.PuffOfSmoke));
 	}
 
 	#endregion

@@ -265,7 +265,7 @@ public class CatControl : MonoBehaviour
 
             if (dist < 0.4f)
             {
-                Vector3 forwardForce = transform.right * ((float)dir) * Random.Range(3f, 5f);
+                Vector3 forwardForce = transform.right * dir * Random.Range(3f, 5f);
                 // Ball is pushed 8 to 11 forward plus 3 to 5 sideways times dir.
                 Ball.AddForce(transform.forward * Random.Range(8f, 11f) + forwardForce, true);
             }
@@ -806,33 +806,19 @@ public class CatControl : MonoBehaviour
 
     void SetPathToLaserPen(Vector3 pos)
     {
-        var org = new Vector3(
-            transform.position.x,
-            transform.position.y,
-            transform.position.z);
-
         // Destination keeps the cat's own height so only the spot's ground position matters.
-        var relativePos = new Vector3(
+        NavMeshAgent.SetDestination(new Vector3(
             pos.x,
-            org.y,
-            pos.z);
-        var desired = relativePos;
-        NavMeshAgent.SetDestination(desired);
+            transform.position.y,
+            pos.z));
     }
 
     void SetPathToBall()
     {
-        var org = new Vector3(
-            transform.position.x,
-            transform.position.y,
-            transform.position.z);
-
-        var relativePos = new Vector3(
+        NavMeshAgent.SetDestination(new Vector3(
             Ball.transform.position.x,
-            org.y,
-            Ball.transform.position.z);
-        var desired = relativePos;
-        NavMeshAgent.SetDestination(desired);
+            transform.position.y,
+            Ball.transform.position.z));
     }
 
     IEnumerator RoutineRunToBoxJumpNode()

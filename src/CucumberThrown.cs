@@ -52,8 +52,6 @@ public class CucumberThrown : MonoBehaviour
 		{
             scareCounter += Time.deltaTime;
 
-            float groundHeight = transform.position.y;
-
             // Look for height instead of colliders :|
             if (transform.position.y < 0.125f)
             {

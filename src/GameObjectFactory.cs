@@ -8,8 +8,7 @@ public class GameObjectFactory
     public static GameObject CreateObject(string path, string theName = null)
 	{
 		Object obj = Resources.Load(path);
-		GameObject gameObject = Object.Instantiate(obj) as GameObject;
-		return gameObject;
+		return Object.Instantiate(obj) as GameObject;
 	}
 
 	/// <summary>
@@ -18,19 +17,16 @@ public class GameObjectFactory
 	/// </summary>
 	public static GameObject GetObject(string path)
 	{
-		GameObject gameObject = Resources.Load(path, typeof(GameObject)) as GameObject;
-		return gameObject;
+		return Resources.Load(path, typeof(GameObject)) as GameObject;
 	}
 
 	public static Texture2D GetTexture(string path)
 	{
-		Texture2D texture = Resources.Load(path) as Texture2D;
-		return texture;
+		return Resources.Load(path) as Texture2D;
 	}
 
 	public static Material GetMaterial(string path)
 	{
-		Material material = Resources.Load(path) as Material;
-		return material;
+		return Resources.Load(path) as Material;
 	}
 }

@@ -169,9 +169,9 @@ public class CatControl : MonoBehaviour
             // InitiateActivity sets IsBusy, so this branch fires once rather than every frame.
             if (distToLaserSpot < 1.9499999f)
             {
-                float laserSpotHeightDiff = Stage.LaserSpot.transform.position.y;
+                float laserSpotHeight = Stage.LaserSpot.transform.position.y;
 
-                if (laserSpotHeightDiff < LaserPenMaxHeight && CanInteractWithLaserPen)
+                if (laserSpotHeight < LaserPenMaxHeight && CanInteractWithLaserPen)
                 {
                     InitiateActivity(ActionType.LASER_PEN);
                 }
@@ -225,9 +225,9 @@ public class CatControl : MonoBehaviour
                 }
                 break;
             case IdleAnimationType.SCRATCH_POST:
-                float distToScatchPost = Vector3.Distance(transform.position, ScratchPost.transform.position);
+                float distToScratchPost = Vector3.Distance(transform.position, ScratchPost.transform.position);
 
-                if (distToScatchPost < 0.7f)
+                if (distToScratchPost < 0.7f)
                 {
                     Anim.RunAnimation(Constants.Animations.ScratchPostStart, 0.1f);
                     LookingAtTarget = true;
@@ -265,9 +265,9 @@ public class CatControl : MonoBehaviour
 
             if (dist < 0.4f)
             {
-                Vector3 forwardForce = transform.right * dir * Random.Range(3f, 5f);
+                Vector3 sidewaysForce = transform.right * dir * Random.Range(3f, 5f);
                 // Ball is pushed 8 to 11 forward plus 3 to 5 sideways times dir.
-                Ball.AddForce(transform.forward * Random.Range(8f, 11f) + forwardForce, true);
+                Ball.AddForce(transform.forward * Random.Range(8f, 11f) + sidewaysForce, true);
             }
         }
     }
@@ -962,14 +962,14 @@ public class CatControl : MonoBehaviour
             LookTarget = scareCentre;
             LookingAtTarget = true;
 
-            GameObject exclamtationFX = 
+            GameObject exclamationFX = 
                 GameObjectFactory.CreateObject(PathFinder.ForParticlePrefab(Constants.Prefabs.Particles.ScaredFX), null);
             
-            exclamtationFX.transform.SetParent(transform);
-            exclamtationFX.transform.localScale = new Vector3(1f, 1f, 1f);
-            exclamtationFX.transform.localEulerAngles = new Vector3(270, 0f, 0f);
+            exclamationFX.transform.SetParent(transform);
+            exclamationFX.transform.localScale = new Vector3(1f, 1f, 1f);
+            exclamationFX.transform.localEulerAngles = new Vector3(270, 0f, 0f);
             // Places the exclamation effect a little above and in front of the cat's origin.
-            exclamtationFX.transform.localPosition = new Vector3(0f, 0.121f, 0.047f);
+            exclamationFX.transform.localPosition = new Vector3(0f, 0.121f, 0.047f);
 
             CatSounds.PlayShockedSound();
 
